@@ -666,7 +666,7 @@ public sealed class DataBuilder : TypeModel {
 						ProtoBuf.SubItemToken token = ProtoBuf.ProtoReader.StartSubItem (source);
 						// Each level is always read into a fresh instance by passing null. Nested
 						// levels are never merged into existing ones even when the arrays line up.
-						global::Data.Level2 item = DataBuilder.Read (null, source);
+						global::Data.Level2 item = DataBuilder.Read ((global::Data.Level2) null, source);
 						ProtoBuf.ProtoReader.EndSubItem (token, source);
 						// A zero-length entry still produces a Level2 with default fields, because
 						// Read creates one on an empty message.
@@ -824,7 +824,7 @@ public sealed class DataBuilder : TypeModel {
 						ProtoBuf.SubItemToken token2 = ProtoBuf.ProtoReader.StartSubItem (source);
 						// Each pack is read fresh. The append then follows the same pattern as
 						// levels, so already-loaded packs stay in front.
-						global::Data.Pack2 item = DataBuilder.Read (null, source);
+						global::Data.Pack2 item = DataBuilder.Read ((global::Data.Pack2) null, source);
 						ProtoBuf.ProtoReader.EndSubItem (token2, source);
 						target.Add (item);
 					} while (source.TryReadFieldHeader (packsField));
@@ -853,7 +853,7 @@ public sealed class DataBuilder : TypeModel {
 					do {
 						List<global::Data.Pack2> target = pack2List;
 						ProtoBuf.SubItemToken token3 = ProtoBuf.ProtoReader.StartSubItem (source);
-						global::Data.Pack2 item2 = DataBuilder.Read (null, source);
+						global::Data.Pack2 item2 = DataBuilder.Read ((global::Data.Pack2) null, source);
 						ProtoBuf.ProtoReader.EndSubItem (token3, source);
 						target.Add (item2);
 					} while (source.TryReadFieldHeader (packs2Field));
@@ -899,7 +899,7 @@ public sealed class DataBuilder : TypeModel {
 	/// Unknown keys write nothing and do not throw. Keys must come from GetKeyImpl for output to be
 	/// produced.
 	/// </summary>
-	protected internal override void Serialize(int key, object value, ProtoBuf.ProtoWriter dest) {
+	protected override void Serialize(int key, object value, ProtoBuf.ProtoWriter dest) {
 		switch (key) {
 		case 0:
 			// The cast throws InvalidCastException if the key and the value's runtime type
@@ -923,7 +923,7 @@ public sealed class DataBuilder : TypeModel {
 	/// Passing a null value lets each Read allocate a new object. A non-null value is merged into
 	/// in place and then returned.
 	/// </summary>
-	protected internal override object Deserialize(int key, object value, ProtoBuf.ProtoReader source) {
+	protected override object Deserialize(int key, object value, ProtoBuf.ProtoReader source) {
 		switch (key) {
 		case 0:
 			return DataBuilder.Read ((global::Data.GameData) value, source);

@@ -1,6 +1,5 @@
 using UnityEngine;
 using Data;
-using DataBuilder;
 
 /// <summary>
 /// Pop-up that unlocks a pack for coins or opens the store when the player cannot afford it.
