@@ -798,7 +798,7 @@ public class Board : MonoBehaviour
     GameObject GenWaveObj(Vector3 p)
     {
         GameObject go = GameObject.Instantiate(resWaveObj) as GameObject;
-        go.transform.parent = go.transform;
+        go.transform.parent = transform;
         p.z = -5f;
         go.transform.position = new Vector3(p.x, p.y, p.z);
         return go;

@@ -1,0 +1,6 @@
+public enum MODE
+{
+	PLAY,
+	ADD,
+	EDIT
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Shape of a dot's stroke; DotController only keeps it as a field.
+/// </summary>
+public enum SHAPE_TYPE
+{
+	NONE
+}
