@@ -235,6 +235,8 @@ public static class GameHost
 	/// </summary>
 	public static void Start()
 	{
+		Engine.Reset();
+		Scene.Reset();
 		board = null;
 		RegisterPrefabs();
 		Obj("EmptyScene").AddComponent<EmptyScene>();
