@@ -76,11 +76,12 @@ public static class GameHost
 		Resources.Register("obj/Dot", dot);
 
 		// DotController lays the edge collider's points 1.2 up and left of the drawn line, so the
-		// prefab sits 1.2 down and right to put the collider on the line.
+		// prefab sits 1.2 down and right to put the collider on the line. The collider is thin: a
+		// pointer off the line finds the nearest line by its checkpoints (Board.BringLineControlNear).
 		GameObject line = Prefab("obj/Line");
 		line.transform.position = new Vector3(1.2f, -1.2f, 0f);
 		line.AddComponent<LineRenderer>();
-		line.AddComponent<EdgeCollider2D>().edgeRadius = 1f;
+		line.AddComponent<EdgeCollider2D>().edgeRadius = 0.1f;
 		GameObject arrow = Obj("arrow", line.transform);
 		arrow.AddComponent<SpriteRenderer>();
 		arrow.SetActive(false);
@@ -154,8 +155,7 @@ public static class GameHost
 		{
 			Data.Pack2 pack = PackageSceneHandler.GetCurrentPack;
 			Console.WriteLine("level: " + pack.name + " " + level + " (from " + prev + ")");
-			Console.WriteLine("dots:" + string.Concat(board.dotController.Select(d =>
-				" " + d.uniqueIdx + "(" + Num(d.transform.position.x) + "," + Num(d.transform.position.y) + ")")));
+			PrintDots();
 			Director.StartStageEvent(Director.selectPackIdx, pack.name, level);
 		};
 		Board.onClearStage = () =>
@@ -394,8 +394,21 @@ public static class GameHost
 		return true;
 	}
 
+	static void PrintDots()
+	{
+		Console.WriteLine("dots:" + string.Concat(board.dotController.Select(d =>
+			" " + d.uniqueIdx + "(" + Num(d.transform.position.x) + "," + Num(d.transform.position.y) + ")")));
+	}
+
+	/// <summary>
+	/// In the editor the dots are printed too, since that is what it changes.
+	/// </summary>
 	static void PrintState()
 	{
+		if (board.Mode != MODE.PLAY)
+		{
+			PrintDots();
+		}
 		var lines = board.dotController.SelectMany(d => d.lines).Select(l => l.GetComponent<LineController>()).ToList();
 		string pack = (PackageSceneHandler.onPlayPurchasePack ? "b" : "") + Director.selectPackIdx;
 		Console.WriteLine("state: pack=" + pack + " level=" + board.levelIdx + " drawn=" + lines.Count(l => l.progress == 1f) + "/" + lines.Count
