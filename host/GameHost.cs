@@ -331,10 +331,9 @@ public static class GameHost
 					Step();
 					break;
 				case "click":
-					tk2dUIItem item = UnityEngine.Object.FindObjectsOfType<tk2dUIItem>()
-						.Where(b => b.name == a[1])
-						.OrderBy(b => b.transform.parent != null && b.transform.parent.name == Scene.TopPopup ? 0 : 1)
-						.First();
+					// An open popup covers everything under it.
+					tk2dUIItem item = UnityEngine.Object.FindObjectsOfType<tk2dUIItem>().First(b => b.name == a[1]
+						&& (Scene.TopPopup == null || (b.transform.parent != null && b.transform.parent.name == Scene.TopPopup)));
 					item.Click();
 					Step();
 					break;

@@ -59,11 +59,22 @@ static class GameRun
 	/// </summary>
 	public static string Run(params string[] commands)
 	{
-		int from = output.GetStringBuilder().Length;
-		foreach (string command in commands)
+		return Printed(() =>
 		{
-			GameHost.Command(command);
-		}
+			foreach (string command in commands)
+			{
+				GameHost.Command(command);
+			}
+		});
+	}
+
+	/// <summary>
+	/// What the game printed while the action ran.
+	/// </summary>
+	public static string Printed(Action action)
+	{
+		int from = output.GetStringBuilder().Length;
+		action();
 		return output.ToString().Substring(from);
 	}
 
