@@ -142,6 +142,9 @@ public class PlayTests
 		Assert.Contains("error: request not found at level at bin file31", printed);
 		Assert.Contains("level=30", GameRun.State(printed));
 		Assert.Contains("level=29", GameRun.State(GameRun.Run("key q")));
+		string first = GameRun.Run("play 1", "key q");
+		Assert.Contains("level: easy 1 (from 1)", first);
+		Assert.Contains("level=1 drawn=0/4", GameRun.State(first));
 	}
 
 	[Fact]
@@ -154,6 +157,17 @@ public class PlayTests
 		Assert.Contains("drawn=2/4", GameRun.State(printed));
 		printed = GameRun.Run("down 4 7", "drag -4 7", "drag -4 -1", "up");
 		Assert.Contains("clear=yes", GameRun.State(printed));
+	}
+
+	[Fact]
+	public void HintLetsGoOfItsPathWhenItEnds()
+	{
+		GameRun.Start("pack 0", "play 1", "hint 3 0 true", "down 4 7", "drag -4 7", "up");
+		Assert.Contains("drawn=2/4", GameRun.State(GameRun.Run("key z", "wait 1")));
+		Assert.Contains("drawn=1/4", GameRun.State(GameRun.Run("key z", "wait 1")));
+		Assert.Contains("drawn=0/4", GameRun.State(GameRun.Run("key z", "wait 1")));
+		string printed = GameRun.Run("hint 3 0 true", "key w", "down -4 -1", "drag 4 -1");
+		Assert.Contains("drawn=1/4", GameRun.State(printed));
 	}
 
 	[Fact]

@@ -571,6 +571,7 @@ public class Board : MonoBehaviour
         DotController last = listVisit[listVisit.Count - 1].to;
         dotVisit.Add(last);
         fromDot = last;
+        path = null;
         if (AllClearCondition())
         {
             DoClearProcess();
@@ -596,10 +597,10 @@ public class Board : MonoBehaviour
         {
             levelIdx++;
         }
-        // levelIdx never goes below 0 from stage stepping.
-        if (levelIdx < 0)
+        // levelIdx never goes below 1 from stage stepping.
+        if (levelIdx < 1)
         {
-            levelIdx = 0;
+            levelIdx = 1;
         }
 
         if (Director.Instance.editorLevel)
