@@ -45,6 +45,7 @@ static class GameRun
 		}
 		Board.onHint = false;
 		StorePopupHandler.iShow = false;
+		PriveLio.Context.AdManager.closeEarly = false;
 		Director.selectPackIdx = 0;
 		PackageSceneHandler.onPlayPurchasePack = false;
 		PriveLio.Alarm.AllUnregister();

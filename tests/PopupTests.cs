@@ -90,6 +90,13 @@ public class PopupTests
 		Assert.Contains(Coins(10), GameRun.State(printed));
 		Assert.True(spin.buttons[0].activeSelf);
 
+		// An ad closed before its end gives no spin and offers the ad again.
+		PriveLio.Context.AdManager.closeEarly = true;
+		printed = GameRun.Run("click btnAd", "wait 8");
+		Assert.Contains(Coins(10), GameRun.State(printed));
+		Assert.True(spin.buttons[0].activeSelf && spin.btnCloseObj.activeSelf);
+		PriveLio.Context.AdManager.closeEarly = false;
+
 		UnityEngine.Random.InitState(SeedFor(50));
 		printed = GameRun.Run("click btnAd", "wait 8");
 		Assert.Contains(Coins(20), GameRun.State(printed));

@@ -196,8 +196,10 @@ public class DailySpinPopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase
 
         if (buttonName == "btnAd")
         {
-            // Both buttons are hidden during the ad so a second tap cannot start another spin.
+            // Both buttons and close are hidden during the ad so a second tap cannot start another
+            // spin; a cancelled ad gives no spin and offers the ad again.
             ActiveButtons(new bool[] { false, false });
+            btnCloseObj.SetActive(false);
 
             StartCoroutine(CoProgressAd((onDone) =>
             {
@@ -209,13 +211,15 @@ public class DailySpinPopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase
                     {
                         textCoins[i].text = (coin[i]).ToString();
                     }
+
+                    StartCoroutine(CoSpin(twice));
                 }
                 else
                 {
                     twice = false;
+                    ActiveButtons(new bool[] { true, false });
+                    btnCloseObj.SetActive(true);
                 }
-
-                StartCoroutine(CoSpin(twice));
             }));
         }
 

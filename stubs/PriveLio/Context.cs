@@ -31,12 +31,15 @@ namespace PriveLio
 			return true;
 		}
 
+		// Only a test's own call sets this: the viewer then closes the video before its end.
+		public bool closeEarly;
+
 		public void ShowVideo(string name, System.Action<bool> onDone)
 		{
-			Debug.Log("ads: video " + name + " watched to the end");
+			Debug.Log("ads: video " + name + (closeEarly ? " closed before its end" : " watched to the end"));
 			if (onDone != null)
 			{
-				onDone(true);
+				onDone(!closeEarly);
 			}
 		}
 	}
