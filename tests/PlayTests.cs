@@ -224,6 +224,9 @@ public class PlayTests
 		Assert.Contains("dots: 0(0,0) 1(8,0) 2(8,8) 3(0,8) 4(0,0) 5(12,4) 6(8,8)", printed);
 		Assert.Single(GameHost.board.dotController[4].demos);
 		Assert.Single(GameHost.board.dotController[5].demos);
+		// Moving a dot redraws the added lines; it makes no new ones.
+		GameRun.Run("down 3 27", "up", "down 12 4", "drag 12 3", "up");
+		Assert.Single(GameHost.board.dotController[4].demos);
 	}
 
 	[Fact]
@@ -246,16 +249,24 @@ public class PlayTests
 	[Fact]
 	public void EditorMarksOneWayTwoWayAndMovesTheAnchor()
 	{
-		// Level 4 loads with the line of dot 1 two-way.
+		// Level 4 loads with the lines of dots 1 and 2 (one segment, passed twice) two-way.
 		GameRun.Start("pack 0", "play 4", "editor", "down 3 27", "up", "down 8 4", "up", "key v", "key b", "key left", "key up");
 		DotController dot = GameHost.board.dotController[1];
 		Assert.True(Line(1).arrowObj.activeSelf);
 		Assert.Same(dot.RoadMaterial, dot.lines[0].material);
+		DotController twin = GameHost.board.dotController[2];
+		Assert.Same(twin.RoadMaterial, twin.lines[0].material);
+		Assert.Empty(GameHost.board.dualWayList);
 		GameRun.Run("key b");
 		Assert.Same(dot.DashMaterial, dot.lines[0].material);
+		Assert.Same(twin.DashMaterial, twin.lines[0].material);
 		Assert.Equal("anchor : x -1,y 1", GameHost.board.txtAnchorInfo.text);
 		GameRun.Run("key v");
 		Assert.False(Line(1).arrowObj.activeSelf);
+		// A line with no twin is marked alone.
+		string printed = GameRun.Run("down 4 0", "up", "key b");
+		Assert.DoesNotContain("exception", printed);
+		Assert.Equal(new[] { 1, 2, 0 }, GameHost.board.dualWayList);
 	}
 
 	[Fact]

@@ -337,18 +337,18 @@ public class Board : MonoBehaviour
 
     private int FindAnyWay(int unique)
     {
-        // Every dot compared here is expected to own at least one line, because lines[0] is read
-        // for all of them.
+        // The dot asked about must own a line; a dot without one (the last in the chain) has no
+        // segment and is skipped.
         Vector3 dPos = dotController[unique].transform.position;
-        Vector3 tPos = dotController[unique].lines[0].transform.position;
+        Vector3 tPos = dotController[unique].lines[0].GetComponent<LineController>().to.transform.position;
         for (int i = 0; i < dotController.Count; i++)
         {
-            if (i == unique)
+            if (i == unique || dotController[i].lines.Count == 0)
             {
                 continue;
             }
             Vector3 td = dotController[i].transform.position;
-            Vector3 tt = dotController[i].lines[0].transform.position;
+            Vector3 tt = dotController[i].lines[0].GetComponent<LineController>().to.transform.position;
             // A match is another dot whose segment has the same two endpoints in either direction.
             // This is the overlapping twin of the same stroke. It returns -1 when there is none.
             if ((dPos == td && tPos == tt) ||
@@ -952,7 +952,7 @@ public class Board : MonoBehaviour
                     // copy can be drawn.
                     int o = FindAnyWay(select1.uniqueIdx);
                     Debug.LogError(select1.uniqueIdx + "->" + o);
-                    if (!dualWayHash.Contains(o))
+                    if (o != -1 && !dualWayHash.Contains(o))
                     {
                         dualWayList.Add(o);
                         dualWayHash.Add(o);
@@ -969,7 +969,7 @@ public class Board : MonoBehaviour
                         dualWayList.Add(select1.uniqueIdx);
                         dualWayHash.Add(select1.uniqueIdx);
                         int o = FindAnyWay(select1.uniqueIdx);
-                        if (!dualWayList.Contains(o))
+                        if (o != -1 && !dualWayList.Contains(o))
                         {
                             dualWayList.Add(o);
                             dualWayHash.Add(o);
@@ -982,7 +982,7 @@ public class Board : MonoBehaviour
                         int o = FindAnyWay(select1.uniqueIdx);
                         if (dualWayList.Contains(o))
                         {
-                            dualWayList.Add(o);
+                            dualWayList.Remove(o);
                             dualWayHash.Remove(o);
                         }
                     }
@@ -1039,7 +1039,7 @@ public class Board : MonoBehaviour
 
     private void InvalidateDualWayEditor()
     {
-        if (dualWayList == null || dualWayList.Count == 0)
+        if (dualWayList == null)
         {
             return;
         }
@@ -1157,7 +1157,7 @@ public class Board : MonoBehaviour
                     {
                         if (dotController[i].transform.position == warningDot.transform.position)
                         {
-                            warningDot.SetEmergency(false);
+                            dotController[i].SetEmergency(false);
                         }
                     }
                 }
@@ -1473,12 +1473,12 @@ public class Board : MonoBehaviour
                             warningDot = dotVisit[dotVisit.Count - 1];
                             if (warningDot != null)
                             {
+                                Director.LoadWavFile("7_warning");
                                 for (int i = 0; i < dotController.Count; i++)
                                 {
                                     if (dotController[i].transform.position == warningDot.transform.position)
                                     {
-                                        Director.LoadWavFile("7_warning");
-                                        warningDot.SetEmergency(true);
+                                        dotController[i].SetEmergency(true);
                                     }
                                 }
                             }
@@ -1614,12 +1614,12 @@ public class Board : MonoBehaviour
                     warningDot = dotVisit[dotVisit.Count - 1];
                     if (warningDot != null)
                     {
+                        Director.LoadWavFile("7_warning");
                         for (int i = 0; i < dotController.Count; i++)
                         {
                             if (dotController[i].transform.position == warningDot.transform.position)
                             {
-                                Director.LoadWavFile("7_warning");
-                                warningDot.SetEmergency(true);
+                                dotController[i].SetEmergency(true);
                             }
                         }
                     }
@@ -1836,8 +1836,8 @@ public class Board : MonoBehaviour
                         td.txtIdx.text = string.Empty;
 
                         inTd.Init(td.transform.position, -1);
-                        inTd.txtIdx.text = "d" + inTd.uniqueIdx;
                         inTd.uniqueIdx = dotController.Count;
+                        inTd.txtIdx.text = "d" + inTd.uniqueIdx;
                         dotController.Add(inTd);
                         dotControllerHash.Add(inTd);
                         // num1/num2 point at the last two dots so the editor keys act on the

@@ -269,12 +269,12 @@ public class DotController : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The first call for a neighbour creates its line. Later calls only redraw it, optionally with
-	/// a gradient.
+	/// The first call for a neighbour creates its line (in background mode, the dot's one
+	/// background line). Later calls only redraw it, optionally with a gradient.
 	/// </summary>
 	public void InvalidateLine(DotController to, Gradient gr = null)
 	{
-		if (!fellowsHash.Contains (to))
+		if (IsBG ? demos.Count == 0 : !fellowsHash.Contains (to))
 		{
 			CreateLine (to);
 		}
@@ -309,7 +309,7 @@ public class DotController : MonoBehaviour
 			
 		InvalidateLineInner (dc);
 		resLine.gameObject.name = "Line(" + uniqueIdx + ")->(" + dc.uniqueIdx + ")(igbg:" + IsBG + ")";
-		dc.gameObject.name = "Dot" + uniqueIdx;
+		dc.gameObject.name = "Dot" + dc.uniqueIdx;
 
 	}
 
