@@ -8,8 +8,7 @@ public class Board : MonoBehaviour
     public Transform belowPreventTr;
     public static Color BG_COLOR = new Color(0.0235f, 0.2078f, 0.1529f);
     public static Color STROKE_COLOR { get { return Color.white; } }
-    private static Color DARK_BROWN = new Color(0, 0, 0, 0);
-    public static Color IDLE_COLOR = DARK_BROWN;
+    public static Color IDLE_COLOR = Color.clear;
     public const float AWAIT_TICK = 0.05f;
     public const float TUTORIAL_SPEED = 0.5f;
     public TextMesh txtTag;
@@ -226,7 +225,6 @@ public class Board : MonoBehaviour
         tag = clearPhase;
 
         dualWayList = null;
-        forbiddenList = null;
 
         if (l.dualWay != null && l.dualWay.Length > 0)
         {
@@ -256,7 +254,7 @@ public class Board : MonoBehaviour
         InvalidateAnchor();
 
         // The dot colour cycles with the level: level 7 gives colour index 2.
-        int rndColorIdx = levelIdx % 5;
+        int colorIdx = levelIdx % 5;
         // Duplicates are removed with the flag true only outside the editor UI. Export always
         // passes false.
         l.RemoveDupp((!IsEditorStatus));
@@ -265,12 +263,12 @@ public class Board : MonoBehaviour
         {
             Vector3 p = new Vector3(l.x[i], l.y[i], -2);
 
-            GameObject go = GameObject.Instantiate(resDotObj) as GameObject;
+            GameObject go = GameObject.Instantiate(resDotObj);
             go.transform.parent = transform;
             go.transform.position = new Vector3(p.x, p.y, -2);
 
             DotController dc = go.GetComponent<DotController>();
-            dc.Init(p, rndColorIdx);
+            dc.Init(p, colorIdx);
             dc.uniqueIdx = dotController.Count;
 
             dc.txtIdx.text = dc.uniqueIdx.ToString();
@@ -278,13 +276,12 @@ public class Board : MonoBehaviour
             // Dot 7 gets -(int)(7/3) * 0.7 = -1.4. Dots stacked on one spot therefore show
             // readable labels.
             dc.txtIdx.transform.localPosition = new Vector3(0, -(int)(dc.uniqueIdx / 3f) * 0.7f, -2.1f);
-            dc.uniqueIdx = dotController.Count;
             dotController.Add(dc);
             dotControllerHash.Add(dc);
             // Each new dot links to the previous one. The list order is the drawing order, and a
             // figure is a chain of consecutive dots.
-            MakeBazier(true);
-            MakeBazier(false);
+            MakeBezier(true);
+            MakeBezier(false);
         }
 
         for (int i = 0; i < l.x.Length; i++)
@@ -309,21 +306,11 @@ public class Board : MonoBehaviour
             }
         }
 
-        List<Vector3> perfectPos = new List<Vector3>();
         for (int i = 0; i < dotController.Count; i++)
         {
             if (dotController[i].lines.Count == 0)
             {
                 continue;
-            }
-
-            LineController line = dotController[i].lines[0].GetComponent<LineController>();
-            if (line != null)
-            {
-                for (int j = 0; j < line.io.Count; j++)
-                {
-                    perfectPos.Add(line.io[j]);
-                }
             }
 
             // A dot index in forbiddenList marks its first line as one-way. An arrow is drawn to
@@ -435,18 +422,15 @@ public class Board : MonoBehaviour
         do
         {
             DotController from = null;
-            Path2 tempPath = null;
             for (int i = 0; i < cnt - 1; i++)
             {
                 from = dotController[i];
-                DotController next = dotController[i];
 
                 Vector3 p = from.transform.position;
                 p.z -= 5;
                 handObj.transform.position = p;
 
                 LineController fromLc = from.lines[0].GetComponent<LineController>();
-                tempPath = fromLc.ApplyPath(next);
 
                 float tick = 0f;
 
@@ -461,7 +445,7 @@ public class Board : MonoBehaviour
                     {
                         // The tutorial hand moves at half the hint speed: the same 31-point line
                         // takes about 12.4 s.
-                        tick += Time.deltaTime * speed * 0.5f;
+                        tick += Time.deltaTime * speed * TUTORIAL_SPEED;
                         Vector3 pp = Vector3.Lerp(fromIo, toIo, tick);
                         handObj.transform.position = new Vector3(pp.x, pp.y, p.z);
                         // A stage clear during the tutorial hides the hand at once and ends the
@@ -509,14 +493,13 @@ public class Board : MonoBehaviour
         for (int i = 0; i < cnt - 1; i++)
         {
             DotController from = dotController[i];
-            DotController next = dotController[i];
 
             Vector3 p = from.transform.position;
             p.z -= 5;
             chalkObj.transform.position = p;
 
             LineController fromLc = from.lines[0].GetComponent<LineController>();
-            path = fromLc.ApplyPath(next);
+            path = fromLc.ApplyPath(from);
             float tick = 0f;
 
             for (int j = 0; j < fromLc.io.Count - 1; j++)
@@ -622,10 +605,7 @@ public class Board : MonoBehaviour
                 }
             }
 
-            if (textAsset != null)
-            {
-            }
-            else
+            if (textAsset == null)
             {
                 Debug.LogError("request not found at level at resource/text" + levelIdx);
                 // A missing level text asset steps levelIdx back. The load below then retries the
@@ -694,22 +674,20 @@ public class Board : MonoBehaviour
 
     private int NamingPaths()
     {
-        int name = 0;
+        int lineCount = 0;
         for (int i = 0; i < dotController.Count; i++)
         {
             for (int j = 0; j < dotController[i].lines.Count; j++)
             {
                 LineController lc = dotController[i].lines[j].GetComponent<LineController>();
-                lc.pathIdx = name++;
+                lc.pathIdx = lineCount++;
             }
         }
-        int lineCount = name;
         // Lines are numbered in the order dots and their lines are listed. Dots at equal
         // coordinates get the same pathIdx, so stacked dots map to one graph vertex. For example,
         // positions A, B, A give pathIdx 0, 1, 0.
         List<Vector2> listCoord = new List<Vector2>();
         HashSet<Vector2> hashCoord = new HashSet<Vector2>();
-        name = 0;
         for (int i = 0; i < dotController.Count; i++)
         {
             Vector2 vec = dotController[i].GetVec2;
@@ -726,7 +704,6 @@ public class Board : MonoBehaviour
 
     private LineController BringTo(int idx)
     {
-        List<LineController> test = new List<LineController>();
         for (int i = 0; i < dotController.Count; i++)
         {
             for (int j = 0; j < dotController[i].lines.Count; j++)
@@ -791,14 +768,13 @@ public class Board : MonoBehaviour
         }
 
         Debug.LogError(p);
-        string solve = "**** solve list ****";
-        EulerCycle3 euler = new EulerCycle3(listByLine, lineCount);
-        return solve;
+        new EulerCycle3(listByLine, lineCount);
+        return "**** solve list ****";
     }
 
     GameObject GenWaveObj(Vector3 p)
     {
-        GameObject go = GameObject.Instantiate(resWaveObj) as GameObject;
+        GameObject go = GameObject.Instantiate(resWaveObj);
         go.transform.parent = transform;
         p.z = -5f;
         go.transform.position = new Vector3(p.x, p.y, p.z);
@@ -931,7 +907,7 @@ public class Board : MonoBehaviour
             {
                 select1 = dotController[num1];
                 select2 = dotController[num2];
-                select1.ResetBazier(select2);
+                select1.ResetBezier(select2);
                 select1 = null;
                 select2 = null;
                 return;
@@ -1005,7 +981,7 @@ public class Board : MonoBehaviour
                 else
                 {
                     int idx = forbiddenList.IndexOf(select1.uniqueIdx);
-                    select1.lines[0].GetComponent<LineController>().DrawArrow(idx == -1 ? true : false);
+                    select1.lines[0].GetComponent<LineController>().DrawArrow(idx == -1);
 
                     if (idx == -1)
                     {
@@ -1198,7 +1174,7 @@ public class Board : MonoBehaviour
         {
             undoEffectObj.GetComponent<DestroyLater>().HideSprite();
         }
-        var go = GameObject.Instantiate(resUndoDustObj) as GameObject;
+        var go = GameObject.Instantiate(resUndoDustObj);
         go.transform.parent = transform;
         undoEffectObj = go;
         path.onErase = true;
@@ -1318,7 +1294,6 @@ public class Board : MonoBehaviour
         {
             GameObject go = hit3d.collider.gameObject;
 
-            string nn = go.name;
             DotController td = go.GetComponent<DotController>();
 
             if (td != null)
@@ -1349,16 +1324,10 @@ public class Board : MonoBehaviour
                 }
             }
         }
-        else if (fromDot == null)
-        {
-        }
     }
 
     public void ShowLaser(Vector3 p)
     {
-        if (Instance != null)
-        {
-        }
     }
 
     void DoClearProcess()
@@ -1416,10 +1385,6 @@ public class Board : MonoBehaviour
             if (srcDc != null && path != null)
             {
                 Vector3 dPos = srcDc.transform.position;
-                if (path == null)
-                {
-                    return;
-                }
                 if (path.from == null || path.to == null)
                 {
                     return;
@@ -1493,12 +1458,6 @@ public class Board : MonoBehaviour
                     path = null;
                 }
             }
-            else if (srcDc != null && path == null)
-            {
-            }
-            else if (srcDc == null)
-            {
-            }
         }
         // A 2D raycast with a zero direction only tests which collider contains the point, which
         // is the line under the finger.
@@ -1534,7 +1493,6 @@ public class Board : MonoBehaviour
                 // A line already in hashVisit cannot be drawn a second time.
                 if (hashVisit.Contains(tp.lineController))
                 {
-                    tp = null;
                     return;
                 }
 
@@ -1684,9 +1642,6 @@ public class Board : MonoBehaviour
         {
             path.DrawLineProgress(cam.ScreenToWorldPoint(pos));
         }
-        else if (fromDot != null && path == null)
-        {
-        }
     }
 
     private void ReleasePath()
@@ -1789,13 +1744,8 @@ public class Board : MonoBehaviour
         select1 = null;
         select2 = null;
 
-        Ray ray3d = cam.ScreenPointToRay(pos);
-        RaycastHit hit3d;
-
-        bool recommand = false;
-
         RaycastHit2D hit = Physics2D.Raycast(cam.ScreenToWorldPoint(pos), Vector2.zero);
-        if (hit.collider != null && Mode == MODE.EDIT && !recommand)
+        if (hit.collider != null && Mode == MODE.EDIT)
         {
             LineController lc = hit.collider.gameObject.GetComponent<LineController>();
             if (lc != null)
@@ -1827,12 +1777,12 @@ public class Board : MonoBehaviour
                     // txtLink, so stacked dots stay legible.
                     if (dotControllerHash.Contains(td))
                     {
-                        GameObject inIt = GameObject.Instantiate(resDotObj) as GameObject;
+                        GameObject inIt = GameObject.Instantiate(resDotObj);
                         inIt.transform.parent = transform;
                         inIt.transform.position = td.transform.position;
 
                         DotController inTd = inIt.GetComponent<DotController>();
-                        td.txtLink.text = td.txtLink.text + "*" + td.txtIdx.text.ToString();
+                        td.txtLink.text = td.txtLink.text + "*" + td.txtIdx.text;
                         td.txtIdx.text = string.Empty;
 
                         inTd.Init(td.transform.position, -1);
@@ -1844,7 +1794,7 @@ public class Board : MonoBehaviour
                         // newest segment.
                         num1 = dotController.Count - 2;
                         num2 = dotController.Count - 1;
-                        MakeBazier(true);
+                        MakeBezier(true);
                     }
                 }
                 else if (Mode == MODE.EDIT)
@@ -1937,7 +1887,7 @@ public class Board : MonoBehaviour
             if (Mode == MODE.ADD)
             {
                 Vector3 p = cam.ScreenToWorldPoint(pos);
-                GameObject go = GameObject.Instantiate(resDotObj) as GameObject;
+                GameObject go = GameObject.Instantiate(resDotObj);
                 go.transform.parent = transform;
                 go.transform.position = new Vector3(p.x, p.y, -2f);
 
@@ -1956,24 +1906,13 @@ public class Board : MonoBehaviour
                 num1 = dotController.Count - 2;
                 num2 = dotController.Count - 1;
                 td.IsBG = true;
-                MakeBazier(true);
+                MakeBezier(true);
             }
         }
     }
 
     public void OnHoldButton(Vector3 pos)
     {
-        Vector3 worldPos = cam.ScreenToWorldPoint(pos);
-        worldPos.z = -1;
-
-        Ray ray = cam.ScreenPointToRay(pos);
-        RaycastHit hit;
-        if (Physics.Raycast(ray, out hit, 100))
-        {
-            GameObject go = hit.collider.gameObject;
-            string nn = go.name;
-        }
-
         if (Mode == MODE.EDIT)
         {
             if (onEditingDial != string.Empty && select1 != null)
@@ -1994,15 +1933,15 @@ public class Board : MonoBehaviour
             return;
         }
 
-        List<DotController> td = new List<DotController>();
-        foreach (var T in dotController)
+        List<DotController> stacked = new List<DotController>();
+        foreach (var dot in dotController)
         {
-            float F = Vector3.Distance(select1.transform.position, T.transform.position);
+            float dist = Vector3.Distance(select1.transform.position, dot.transform.position);
             // Dots within 0.02 units of the selected one are stacked copies of the same point, so
             // they move together and the figure stays joined.
-            if (F < 0.02f)
+            if (dist < 0.02f)
             {
-                td.Add(T);
+                stacked.Add(dot);
             }
         }
 
@@ -2020,21 +1959,21 @@ public class Board : MonoBehaviour
             diff.x = 0;
         }
 
-        foreach (var T in td)
+        foreach (var dot in stacked)
         {
-            Vector3 pc = T.transform.position + new Vector3(diff.x, diff.y, 0);
+            Vector3 pc = dot.transform.position + new Vector3(diff.x, diff.y, 0);
             if (onGrid)
             {
                 pc = CenterizeVector(pc);
             }
-            T.Init(pc, -1);
+            dot.Init(pc, -1);
             if (onHold)
             {
                 // During a hold, the drag origin is reset to the new position each frame, so each
                 // frame's diff is incremental.
                 firstPos = pc;
             }
-            T.InvalidatePosition();
+            dot.InvalidatePosition();
         }
         // On release, every consecutive segment is rebuilt, because any of them may end at a moved
         // dot.
@@ -2211,24 +2150,24 @@ public class Board : MonoBehaviour
     /// Links the last two dots in the list. drawBg picks which copy of the line is built, and IsBG
     /// always ends false.
     /// </summary>
-    private void MakeBazier(bool drawBg)
+    private void MakeBezier(bool drawBg)
     {
         if (dotController.Count > 1)
         {
-            DotController aa = dotController[dotController.Count - 2];
-            DotController cc = dotController[dotController.Count - 1];
+            DotController from = dotController[dotController.Count - 2];
+            DotController to = dotController[dotController.Count - 1];
 
             if (drawBg)
             {
-                aa.IsBG = true;
-                aa.InvalidateLine(cc);
+                from.IsBG = true;
+                from.InvalidateLine(to);
             }
             else
             {
-                aa.IsBG = false;
-                aa.InvalidateLine(cc);
+                from.IsBG = false;
+                from.InvalidateLine(to);
             }
-            aa.IsBG = false;
+            from.IsBG = false;
         }
     }
 
@@ -2246,15 +2185,10 @@ public class Board : MonoBehaviour
             l.isBezier[i] = dotController[i].onBezierConnect;
             if (l.isBezier[i])
             {
-
-                float ax = dotController[i].dialA.transform.position.x;
-                float ay = dotController[i].dialA.transform.position.y;
-                float bx = dotController[i].dialB.transform.position.x;
-                float by = dotController[i].dialB.transform.position.y;
-                l.bezierax[i] = ax;
-                l.bezieray[i] = ay;
-                l.bezierbx[i] = bx;
-                l.bezierby[i] = by;
+                l.bezierax[i] = dotController[i].dialA.transform.position.x;
+                l.bezieray[i] = dotController[i].dialA.transform.position.y;
+                l.bezierbx[i] = dotController[i].dialB.transform.position.x;
+                l.bezierby[i] = dotController[i].dialB.transform.position.y;
             }
         }
         l.offsetx = DotController.offsetx;

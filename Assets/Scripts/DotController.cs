@@ -171,7 +171,7 @@ public class DotController : MonoBehaviour
         }
     }
 
-    public void ResetBazier(DotController dc)
+    public void ResetBezier(DotController dc)
     {
         // The line is redrawn once as a straight background line. IsBG is set only for that call
         // so that demos[0] is used, then cleared again.
@@ -286,7 +286,7 @@ public class DotController : MonoBehaviour
 
 	void CreateLine(DotController dc)
 	{
-		GameObject resLine = (GameObject)GameObject.Instantiate (resLineObj);
+		GameObject resLine = GameObject.Instantiate (resLineObj);
 		LineController lc = resLine.GetComponent<LineController> ();
 		lc.Init (this, dc);
 		LineRenderer lineRenderer = resLine.GetComponent<LineRenderer> ();
@@ -308,7 +308,7 @@ public class DotController : MonoBehaviour
 		}
 			
 		InvalidateLineInner (dc);
-		resLine.gameObject.name = "Line(" + uniqueIdx + ")->(" + dc.uniqueIdx + ")(igbg:" + IsBG + ")";
+		resLine.name = "Line(" + uniqueIdx + ")->(" + dc.uniqueIdx + ")(igbg:" + IsBG + ")";
 		dc.gameObject.name = "Dot" + dc.uniqueIdx;
 
 	}
