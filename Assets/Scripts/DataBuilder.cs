@@ -20,8 +20,7 @@ public sealed class DataBuilder : TypeModel {
 	static DataBuilder() {
 		// The order must match the switch cases below: GameData is 0, Level2 is 1, Pack2 is 2 and
 		// Root is 3.
-		Type[] knownTypes = new Type[] { typeof (global::Data.GameData), typeof (global::Data.Level2), typeof (global::Data.Pack2), typeof (global::Data.Root) };
-		DataBuilder.knownTypes = knownTypes;
+		DataBuilder.knownTypes = new Type[] { typeof (global::Data.GameData), typeof (global::Data.Level2), typeof (global::Data.Pack2), typeof (global::Data.Root) };
 	}
 
 	/// <summary>
@@ -31,8 +30,8 @@ public sealed class DataBuilder : TypeModel {
 	private static void Write(global::Data.GameData obj, ProtoBuf.ProtoWriter dest) {
 		// Only the exact type is written. A subclass instance throws here, because its extra
 		// fields would be lost without any sign.
-		if (((object) obj).GetType () != typeof (global::Data.GameData))
-		ThrowUnexpectedSubtype (typeof (global::Data.GameData), ((object) obj).GetType ());
+		if (obj.GetType () != typeof (global::Data.GameData))
+		ThrowUnexpectedSubtype (typeof (global::Data.GameData), obj.GetType ());
 		string dataString = obj.dataString;
 		if (dataString != null) {
 			ProtoBuf.ProtoWriter.WriteFieldHeader (1, ProtoBuf.WireType.String, dest);
@@ -80,10 +79,9 @@ public sealed class DataBuilder : TypeModel {
 						ProtoBuf.ProtoReader.NoteObject (created, source);
 						obj = created;
 					}
-					int intValue = source.ReadInt32 ();
 					// A repeated scalar field is not an error. The last occurrence wins, as
 					// protobuf merge rules require.
-					obj.dataInt = intValue;
+					obj.dataInt = source.ReadInt32 ();
 					break;
 				case 100:
 					if (obj == null) {
@@ -118,8 +116,8 @@ public sealed class DataBuilder : TypeModel {
 	/// form, so either encoding loads.
 	/// </summary>
 	private static void Write(global::Data.Level2 obj, ProtoBuf.ProtoWriter dest) {
-		if (((object) obj).GetType () != typeof (global::Data.Level2))
-		ThrowUnexpectedSubtype (typeof (global::Data.Level2), ((object) obj).GetType ());
+		if (obj.GetType () != typeof (global::Data.Level2))
+		ThrowUnexpectedSubtype (typeof (global::Data.Level2), obj.GetType ());
 		// x and y are written as separate repeated fields, so an element's position is its only
 		// link to its partner. Reordering or filtering one array without the other breaks that
 		// pairing.
@@ -248,10 +246,7 @@ public sealed class DataBuilder : TypeModel {
 					if (xOffset != 0)
 						x.CopyTo (newX, 0);
 					xList.CopyTo (newX, xOffset);
-					// newX is never null here. The check only keeps this case in the same shape as
-					// the scalar ones.
-					if (newX != null)
-						obj.x = newX;
+					obj.x = newX;
 					break;
 				case 2:
 					if (obj == null) {
@@ -282,8 +277,7 @@ public sealed class DataBuilder : TypeModel {
 					if (yOffset != 0)
 						y.CopyTo (newY, 0);
 					yList.CopyTo (newY, yOffset);
-					if (newY != null)
-						obj.y = newY;
+					obj.y = newY;
 					break;
 				case 3:
 					if (obj == null) {
@@ -314,8 +308,7 @@ public sealed class DataBuilder : TypeModel {
 					if (isBezierOffset != 0)
 						isBezier.CopyTo (newIsBezier, 0);
 					isBezierList.CopyTo (newIsBezier, isBezierOffset);
-					if (newIsBezier != null)
-						obj.isBezier = newIsBezier;
+					obj.isBezier = newIsBezier;
 					break;
 				case 4:
 					if (obj == null) {
@@ -348,8 +341,7 @@ public sealed class DataBuilder : TypeModel {
 					if (bezieraxOffset != 0)
 						bezierax.CopyTo (newBezierax, 0);
 					bezieraxList.CopyTo (newBezierax, bezieraxOffset);
-					if (newBezierax != null)
-						obj.bezierax = newBezierax;
+					obj.bezierax = newBezierax;
 					break;
 				case 5:
 					if (obj == null) {
@@ -380,8 +372,7 @@ public sealed class DataBuilder : TypeModel {
 					if (bezierayOffset != 0)
 						bezieray.CopyTo (newBezieray, 0);
 					bezierayList.CopyTo (newBezieray, bezierayOffset);
-					if (newBezieray != null)
-						obj.bezieray = newBezieray;
+					obj.bezieray = newBezieray;
 					break;
 				case 6:
 					if (obj == null) {
@@ -412,8 +403,7 @@ public sealed class DataBuilder : TypeModel {
 					if (bezierbxOffset != 0)
 						bezierbx.CopyTo (newBezierbx, 0);
 					bezierbxList.CopyTo (newBezierbx, bezierbxOffset);
-					if (newBezierbx != null)
-						obj.bezierbx = newBezierbx;
+					obj.bezierbx = newBezierbx;
 					break;
 				case 7:
 					if (obj == null) {
@@ -444,8 +434,7 @@ public sealed class DataBuilder : TypeModel {
 					if (bezierbyOffset != 0)
 						bezierby.CopyTo (newBezierby, 0);
 					bezierbyList.CopyTo (newBezierby, bezierbyOffset);
-					if (newBezierby != null)
-						obj.bezierby = newBezierby;
+					obj.bezierby = newBezierby;
 					break;
 				case 8:
 					if (obj == null) {
@@ -453,10 +442,7 @@ public sealed class DataBuilder : TypeModel {
 						ProtoBuf.ProtoReader.NoteObject (created, source);
 						obj = created;
 					}
-					// floatValue is reused for offsety. The variable lives at switch scope and is
-					// declared in the case 8 branch.
-					float floatValue = source.ReadSingle ();
-					obj.offsetx = floatValue;
+					obj.offsetx = source.ReadSingle ();
 					break;
 				case 9:
 					if (obj == null) {
@@ -464,8 +450,7 @@ public sealed class DataBuilder : TypeModel {
 						ProtoBuf.ProtoReader.NoteObject (created, source);
 						obj = created;
 					}
-					floatValue = source.ReadSingle ();
-					obj.offsety = floatValue;
+					obj.offsety = source.ReadSingle ();
 					break;
 				case 10:
 					if (obj == null) {
@@ -506,8 +491,7 @@ public sealed class DataBuilder : TypeModel {
 					if (forbiddenOffset != 0)
 						forbidden.CopyTo (newForbidden, 0);
 					forbiddenList.CopyTo (newForbidden, forbiddenOffset);
-					if (newForbidden != null)
-						obj.forbidden = newForbidden;
+					obj.forbidden = newForbidden;
 					break;
 				case 12:
 					if (obj == null) {
@@ -538,8 +522,7 @@ public sealed class DataBuilder : TypeModel {
 					if (dualWayOffset != 0)
 						dualWay.CopyTo (newDualWay, 0);
 					dualWayList.CopyTo (newDualWay, dualWayOffset);
-					if (newDualWay != null)
-						obj.dualWay = newDualWay;
+					obj.dualWay = newDualWay;
 					break;
 				case 100:
 					if (obj == null) {
@@ -572,8 +555,8 @@ public sealed class DataBuilder : TypeModel {
 	/// difficulty 0 carries no fields 6 or 7.
 	/// </summary>
 	private static void Write(global::Data.Pack2 obj, ProtoBuf.ProtoWriter dest) {
-		if (((object) obj).GetType () != typeof (global::Data.Pack2))
-		ThrowUnexpectedSubtype (typeof (global::Data.Pack2), ((object) obj).GetType ());
+		if (obj.GetType () != typeof (global::Data.Pack2))
+		ThrowUnexpectedSubtype (typeof (global::Data.Pack2), obj.GetType ());
 		int packIdx = obj.packIdx;
 		if (packIdx != 0) {
 			ProtoBuf.ProtoWriter.WriteFieldHeader (1, ProtoBuf.WireType.Variant, dest);
@@ -636,8 +619,7 @@ public sealed class DataBuilder : TypeModel {
 						ProtoBuf.ProtoReader.NoteObject (created, source);
 						obj = created;
 					}
-					int intValue = source.ReadInt32 ();
-					obj.packIdx = intValue;
+					obj.packIdx = source.ReadInt32 ();
 					break;
 				case 2:
 					if (obj == null) {
@@ -662,7 +644,6 @@ public sealed class DataBuilder : TypeModel {
 					// length-delimited field 3 entry.
 					int levelsField = source.FieldNumber;
 					do {
-						List<global::Data.Level2> target = levelList;
 						ProtoBuf.SubItemToken token = ProtoBuf.ProtoReader.StartSubItem (source);
 						// Each level is always read into a fresh instance by passing null. Nested
 						// levels are never merged into existing ones even when the arrays line up.
@@ -670,7 +651,7 @@ public sealed class DataBuilder : TypeModel {
 						ProtoBuf.ProtoReader.EndSubItem (token, source);
 						// A zero-length entry still produces a Level2 with default fields, because
 						// Read creates one on an empty message.
-						target.Add (item);
+						levelList.Add (item);
 					} while (source.TryReadFieldHeader (levelsField));
 					int levelsSize;
 					int levelsOffset;
@@ -682,8 +663,7 @@ public sealed class DataBuilder : TypeModel {
 					if (levelsOffset != 0)
 						levels.CopyTo (newLevels, 0);
 					levelList.CopyTo (newLevels, levelsOffset);
-					if (newLevels != null)
-						obj.levels = newLevels;
+					obj.levels = newLevels;
 					break;
 				case 4:
 					if (obj == null) {
@@ -711,8 +691,7 @@ public sealed class DataBuilder : TypeModel {
 						ProtoBuf.ProtoReader.NoteObject (created, source);
 						obj = created;
 					}
-					intValue = source.ReadInt32 ();
-					obj.difficulty = intValue;
+					obj.difficulty = source.ReadInt32 ();
 					break;
 				case 7:
 					if (obj == null) {
@@ -720,8 +699,7 @@ public sealed class DataBuilder : TypeModel {
 						ProtoBuf.ProtoReader.NoteObject (created, source);
 						obj = created;
 					}
-					intValue = source.ReadInt32 ();
-					obj.requireCoin = intValue;
+					obj.requireCoin = source.ReadInt32 ();
 					break;
 				case 100:
 					if (obj == null) {
@@ -754,8 +732,8 @@ public sealed class DataBuilder : TypeModel {
 	/// them on write would load each pack into the other list.
 	/// </summary>
 	private static void Write(global::Data.Root obj, ProtoBuf.ProtoWriter dest) {
-		if (((object) obj).GetType () != typeof (global::Data.Root))
-		ThrowUnexpectedSubtype (typeof (global::Data.Root), ((object) obj).GetType ());
+		if (obj.GetType () != typeof (global::Data.Root))
+		ThrowUnexpectedSubtype (typeof (global::Data.Root), obj.GetType ());
 		global::Data.GameData gameData = obj.gameData;
 		if (gameData != null) {
 			ProtoBuf.ProtoWriter.WriteFieldHeader (1, ProtoBuf.WireType.String, dest);
@@ -801,13 +779,9 @@ public sealed class DataBuilder : TypeModel {
 					// rather than replacing it.
 					global::Data.GameData existing = obj.gameData;
 					ProtoBuf.SubItemToken token = ProtoBuf.ProtoReader.StartSubItem (source);
-					// The return value is non-null even when existing is null, because Read
-					// creates an instance. The null check below is therefore only defensive.
 					global::Data.GameData gameData = DataBuilder.Read (existing, source);
 					ProtoBuf.ProtoReader.EndSubItem (token, source);
-					global::Data.GameData result = gameData;
-					if (result != null)
-						obj.gameData = result;
+					obj.gameData = gameData;
 					break;
 				case 2:
 					if (obj == null) {
@@ -820,13 +794,12 @@ public sealed class DataBuilder : TypeModel {
 					List<global::Data.Pack2> packList = new List<global::Data.Pack2> ();
 					int packsField = source.FieldNumber;
 					do {
-						List<global::Data.Pack2> target = packList;
 						ProtoBuf.SubItemToken token2 = ProtoBuf.ProtoReader.StartSubItem (source);
 						// Each pack is read fresh. The append then follows the same pattern as
 						// levels, so already-loaded packs stay in front.
 						global::Data.Pack2 item = DataBuilder.Read ((global::Data.Pack2) null, source);
 						ProtoBuf.ProtoReader.EndSubItem (token2, source);
-						target.Add (item);
+						packList.Add (item);
 					} while (source.TryReadFieldHeader (packsField));
 					int packsSize;
 					int packsOffset;
@@ -838,8 +811,7 @@ public sealed class DataBuilder : TypeModel {
 					if (packsOffset != 0)
 						packs.CopyTo (newPacks, 0);
 					packList.CopyTo (newPacks, packsOffset);
-					if (newPacks != null)
-						obj.packs = newPacks;
+					obj.packs = newPacks;
 					break;
 				case 3:
 					if (obj == null) {
@@ -851,11 +823,10 @@ public sealed class DataBuilder : TypeModel {
 					List<global::Data.Pack2> pack2List = new List<global::Data.Pack2> ();
 					int packs2Field = source.FieldNumber;
 					do {
-						List<global::Data.Pack2> target = pack2List;
 						ProtoBuf.SubItemToken token3 = ProtoBuf.ProtoReader.StartSubItem (source);
 						global::Data.Pack2 item2 = DataBuilder.Read ((global::Data.Pack2) null, source);
 						ProtoBuf.ProtoReader.EndSubItem (token3, source);
-						target.Add (item2);
+						pack2List.Add (item2);
 					} while (source.TryReadFieldHeader (packs2Field));
 					int packs2Size;
 					int packs2Offset;
@@ -867,8 +838,7 @@ public sealed class DataBuilder : TypeModel {
 					if (packs2Offset != 0)
 						packs2.CopyTo (newPacks2, 0);
 					pack2List.CopyTo (newPacks2, packs2Offset);
-					if (newPacks2 != null)
-						obj.packs2 = newPacks2;
+					obj.packs2 = newPacks2;
 					break;
 				default:
 					if (obj == null) {
