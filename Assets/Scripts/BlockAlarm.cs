@@ -25,15 +25,15 @@ public static class BlockAlarm
             return true;
         }
 
-        TimeSpan startname = DateTime.Now - System.DateTime.Parse(rewardStart);
+        TimeSpan sinceStart = DateTime.Now - System.DateTime.Parse(rewardStart);
         // The reward window is the first seven whole days after the first check, not after
         // install.
-        if ( startname.Days < 7 )
+        if ( sinceStart.Days < 7 )
         {
-            TimeSpan rewardName = DateTime.Now - System.DateTime.Parse(rewardTime);
+            TimeSpan sinceReward = DateTime.Now - System.DateTime.Parse(rewardTime);
             // Days counts only full 24-hour periods, so a claim opens 24 hours after REWARD_TIME,
             // not at the next midnight.
-            if (rewardName.Days > 0)
+            if (sinceReward.Days > 0)
             {
                 return true;
             }
@@ -53,9 +53,6 @@ public static class BlockAlarm
 	{
 		string strInstallDay = Profile.InstallTime.ToString("yyyy/MM/dd 00:00:00");
 		
-        // Both dates are truncated to midnight before subtracting, so the gap counts calendar days
-        // rather than elapsed hours.
-        System.TimeSpan dayGpasp = System.DateTime.Parse(System.DateTime.Now.ToString("yyyy/MM/dd 00:00:00")) - System.DateTime.Parse(strInstallDay);
         string strTitle = "One Line - Curve Drawing";
 
         string[] localTexts = { "One Line Curve! Be the master with us!",
@@ -70,17 +67,17 @@ public static class BlockAlarm
         {
             // Each of the seven daily reminders fires at 11:00 on install day plus i, so index 0
             // lands on install day itself. Times already past are still passed to Alarm.Register.
-            System.DateTime targetTime = System.DateTime.Parse(strInstallDay).AddDays((double)i).AddHours(11.0);
+            System.DateTime targetTime = System.DateTime.Parse(strInstallDay).AddDays(i).AddHours(11.0);
             string strMessage = localTexts[i];
             Alarm.Register(string.Format("Daily_{0}", i), strTitle, strMessage, targetTime, false);
         }
 
-		System.DateTime oneWeekTime = System.DateTime.Parse(strInstallDay).AddDays((double)(7)).AddHours(11.0);
+		System.DateTime oneWeekTime = System.DateTime.Parse(strInstallDay).AddDays(7).AddHours(11.0);
         string strOneWeekMessage = "Your One Line levels are waiting for you. Come back and play now!";
         // The ids Daily_7 and Daily_14 continue the daily id sequence.
         Alarm.Register(string.Format("Daily_{0}", 7), strTitle, strOneWeekMessage, oneWeekTime, false);
 
-        System.DateTime twoWeekTime = System.DateTime.Parse(strInstallDay).AddDays((double)(14)).AddHours(11.0);
+        System.DateTime twoWeekTime = System.DateTime.Parse(strInstallDay).AddDays(14).AddHours(11.0);
         string twoWeekMessage = "One Line is ready to activate your brain.";
         Alarm.Register(string.Format("Daily_{0}", 14), strTitle, twoWeekMessage, twoWeekTime, false);
 	}

@@ -67,25 +67,25 @@ public class DailySpinPopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase
     bool receive = false;
     /// <summary>
     /// Picks one random slot showing the given value and records it in targetIdx. If no slot
-    /// matches, tt is empty and tt[0] throws.
+    /// matches, slots is empty and slots[0] throws.
     /// </summary>
     public float GetCoinAngleRandom(int _coin)
     {
-        System.Collections.Generic.List<int> tt = new System.Collections.Generic.List<int>();
+        System.Collections.Generic.List<int> slots = new System.Collections.Generic.List<int>();
 
         for (int i = 0; i < coin.Length; i++)
         {
             if (coin[i] == _coin)
             {
-                tt.Add(i);
+                slots.Add(i);
             }
         }
 
-        int idx = UnityEngine.Random.Range(0, tt.Count);
+        int idx = UnityEngine.Random.Range(0, slots.Count);
 
-        targetIdx = tt[idx];
+        targetIdx = slots[idx];
 
-        return angles[tt[idx]];
+        return angles[slots[idx]];
     }
 
     public void ActiveButtons(bool[] data)
@@ -119,7 +119,7 @@ public class DailySpinPopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase
         targetIdx = -1;
         onSelectObj.SetActive(false);
         SetDummies(-1);
-        wheelTr.localEulerAngles = new Vector3(0, 0, 0);
+        wheelTr.localEulerAngles = Vector3.zero;
         txtSpin.text = "Spin";
 
         receive = false;
@@ -155,9 +155,9 @@ public class DailySpinPopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase
             yield break;
         }
 
-        PriveLio.Context.AdManager.ShowVideo("rewardad", (result2) =>
+        PriveLio.Context.AdManager.ShowVideo("rewardad", (watched) =>
         {
-            if (result2)
+            if (watched)
             {
                 DWATTHelper.logEvent("REWARD", "clear_coin_x2");
                 resultStr = "+1";
@@ -201,9 +201,9 @@ public class DailySpinPopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase
             ActiveButtons(new bool[] { false, false });
             btnCloseObj.SetActive(false);
 
-            StartCoroutine(CoProgressAd((onDone) =>
+            StartCoroutine(CoProgressAd((watched) =>
             {
-                if (onDone)
+                if (watched)
                 {
                     twice = true;
 
@@ -285,7 +285,7 @@ public class DailySpinPopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase
         SetDummies(-1);
         Director.LoadWavFile("5_roll_rullete");
 
-        float spin_speed = SPIN_SPEED;
+        float spinSpeed = SPIN_SPEED;
         // Two full turns plus the slot angle, so the wheel always stops on the chosen slot, e.g.
         // 720 + 102.86 = 822.86.
         float maxangle = 720 + angle;
@@ -302,7 +302,7 @@ public class DailySpinPopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase
             // the wheel never stalls.
             if (angle < 90)
             {
-                spin_speed = SPIN_SPEED * Mathf.Lerp(0.1f, 1f, (angle) / 90);
+                spinSpeed = SPIN_SPEED * Mathf.Lerp(0.1f, 1f, angle / 90);
 
 
             }
@@ -311,12 +311,12 @@ public class DailySpinPopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase
             // when both ranges overlap.
             if (angle > maxangle - 360)
             {
-                spin_speed = SPIN_SPEED * Mathf.Lerp(0.01f, 1f, (maxangle - (angle)) / 360);
+                spinSpeed = SPIN_SPEED * Mathf.Lerp(0.01f, 1f, (maxangle - angle) / 360);
             }
 
 
 
-            angle += Time.deltaTime * spin_speed;
+            angle += Time.deltaTime * spinSpeed;
 
 
             wheelTr.localEulerAngles = new Vector3(0f, 0f, angle);
@@ -337,40 +337,32 @@ public class DailySpinPopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase
         bool onCoinGain = true;
 
         // One flying coin per 5 coins, e.g. 300 gives 60 flights.
-        int particial = target / 5;
+        int flightCount = target / 5;
 
-        for (int i = 0; i < particial; i++)
+        for (int i = 0; i < flightCount; i++)
         {
-            GameObject t = (GameObject)Instantiate(resCoinThrowObj);
-            t.transform.parent = this.transform;
-            CoinThrowControl coin = t.GetComponent<CoinThrowControl>();
-            coin.speed = 1f;
-
-            if (twice)
-            {
-                coin.amount = 5;
-            }
-            else
-            {
-                coin.amount = 5;
-            }
+            GameObject coinObj = Instantiate(resCoinThrowObj);
+            coinObj.transform.parent = this.transform;
+            CoinThrowControl coinThrow = coinObj.GetComponent<CoinThrowControl>();
+            coinThrow.speed = 1f;
+            coinThrow.amount = 5;
             
             
 
             // Only the last flight gets a completion callback, and it ends the wait below. It also
             // hides the selection glow and the winning slot's dummy coin.
-            if (i == particial - 1)
+            if (i == flightCount - 1)
             {
                 onSelectObj.SetActive(false);
                 SetDummies(targetIdx);
-                coin.Init(coinFrom.position, coinTo.position,() => 
+                coinThrow.Init(coinFrom.position, coinTo.position,() => 
                 {
                     onCoinGain = false;
                 });
             }
             else
             {
-                coin.Init(coinFrom.position, coinTo.position,null);
+                coinThrow.Init(coinFrom.position, coinTo.position,null);
             }
             // Large rewards stagger their flights one per frame. Smaller rewards spawn all at
             // once.

@@ -39,9 +39,5 @@ public class DestroyLater : MonoBehaviour
             sr.enabled = false;
         }
 
-        if (tick > 0.5f)
-        {
-        }
-
     }
 }

@@ -39,7 +39,7 @@ public class Director : MonoBehaviour
     {
         get
         {
-            float ratio = (float)Screen.width / (float)Screen.height;
+            float ratio = (float)Screen.width / Screen.height;
 
             if (ratio > 0.7f)
             {
@@ -59,24 +59,24 @@ public class Director : MonoBehaviour
     {
         get
         {
-            Data.Pack2[] pack = null;
+            Data.Pack2[] packs = null;
 
             bool onPlayPurchasePack = PackageSceneHandler.onPlayPurchasePack;
 
             if (onPlayPurchasePack)
             {
-                pack = DataContainer<Data.Root>.Data.packs2;
+                packs = DataContainer<Data.Root>.Data.packs2;
             }
             else
             {
-                pack = DataContainer<Data.Root>.Data.packs;
+                packs = DataContainer<Data.Root>.Data.packs;
             }
 
-            for (int i = 0; i < pack.Length; i++)
+            for (int i = 0; i < packs.Length; i++)
             {
-                if (pack[i].levels.Length < 30) return new UnityEngine.Vector2(pack.Length - 1, 30);
+                if (packs[i].levels.Length < 30) return new UnityEngine.Vector2(packs.Length - 1, 30);
 
-                int currClearCount = pack[i].record.clearCount;
+                int currClearCount = packs[i].record.clearCount;
 
                 if (currClearCount == 0 && i == 0)
                 {
@@ -92,19 +92,19 @@ public class Director : MonoBehaviour
                 if (currClearCount == 31)
                 {
                     // 다음 레퍼런스 확인.
-                    if (pack.Length <= i + 1)
+                    if (packs.Length <= i + 1)
                     {
-                        return new UnityEngine.Vector2(pack.Length - 1, 30);
+                        return new UnityEngine.Vector2(packs.Length - 1, 30);
                     }
 
-                    if (pack[i + 1].record.clearCount == 0)
+                    if (packs[i + 1].record.clearCount == 0)
                     {
                         return new UnityEngine.Vector2(i + 1, 1);
                     }
                 }
             }
 
-            return new UnityEngine.Vector2(pack.Length - 1, 30);
+            return new UnityEngine.Vector2(packs.Length - 1, 30);
         }
     }
 
@@ -142,9 +142,6 @@ public class Director : MonoBehaviour
             {
                 bgCams[i].ZoomFactor = 1.5f;
             }
-        }
-        else
-        {
         }
 
     }
@@ -207,9 +204,7 @@ public class Director : MonoBehaviour
     {
         get
         {
-            bool ret = (PlayerPrefs.GetInt("noti", 0) == 0) ? true : false;
-
-            return ret;
+            return PlayerPrefs.GetInt("noti", 0) == 0;
         }
         set
         {
@@ -226,9 +221,7 @@ public class Director : MonoBehaviour
     {
         get
         {
-            bool ret = (PlayerPrefs.GetInt("bgm", 0) == 0) ? true : false;
-
-            return ret;
+            return PlayerPrefs.GetInt("bgm", 0) == 0;
         }
         set
         {
@@ -245,9 +238,7 @@ public class Director : MonoBehaviour
     {
         get
         {
-            bool ret = (PlayerPrefs.GetInt("sfx", 0) == 0) ? true : false;
-
-            return ret;
+            return PlayerPrefs.GetInt("sfx", 0) == 0;
         }
         set
         {
@@ -502,9 +493,7 @@ public class Director : MonoBehaviour
         cacheLevelIdx = levelIdx;
         startCall++;
 
-        var category = string.Empty;
-
-        category = string.Format("{0:D2}_{1}_{2:D2}", packIdx + 1, packName, levelIdx);
+        var category = string.Format("{0:D2}_{1}_{2:D2}", packIdx + 1, packName, levelIdx);
         DWATTHelper.startStageEvent(category);
     }
 

@@ -86,8 +86,8 @@ public class Level
 		//BOUNDS
 		float minX = 100f;
 		float maxX = 0f;
-		float minY = 0f;
-		float maxY = 100f;
+		float maxY = 0f;
+		float minY = 100f;
 
 		for (int i = 0; i < x.Length; i++)
 		{
@@ -99,28 +99,24 @@ public class Level
 			{
 				maxX = x[i];
 			}
-			if (y[i] < maxY)
-			{
-				maxY = y[i];
-			}
-			if (y[i] > minY)
+			if (y[i] < minY)
 			{
 				minY = y[i];
+			}
+			if (y[i] > maxY)
+			{
+				maxY = y[i];
 			}
 		}
 
 		// Midpoint of the x range, e.g. minX 2 and maxX 8 give 5.
 		float offx = (maxX - minX) / 2f + minX; //Half
-		float offy = (minY - maxY) / 2f + maxY; //Half
+		float offy = (maxY - minY) / 2f + minY; //Half
 
-		float finalOffsetX = 0;
-		
-		float finalOffsetY = 0;
-		
-		finalOffsetX = offx - offsetx;
+		float finalOffsetX = offx - offsetx;
 		// The y shift is moved down by 3 and truncated before offsety is subtracted. The x shift
 		// is not.
-		finalOffsetY = (int)(offy - 3) - offsety;
+		float finalOffsetY = (int)(offy - 3) - offsety;
 
 		if (align)
 		{
