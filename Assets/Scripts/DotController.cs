@@ -371,13 +371,11 @@ public class DotController : MonoBehaviour
 		}
 			
 		if (IsBG) {
-			LINE_WIDTH = BG_LINE_WIDTH_CONST;
-			demos [0].SetWidth (LINE_WIDTH, LINE_WIDTH);
+			demos [0].SetWidth (BG_LINE_WIDTH_CONST, BG_LINE_WIDTH_CONST);
 			demos [0].SetVertexCount (VERTEX_COUNT);
 		} else {
 			if (seq >= 0 && seq < lines.Count) {
-				LINE_WIDTH = LINE_WIDTH_CONST;
-				lines [seq].SetWidth (LINE_WIDTH, LINE_WIDTH);
+				lines [seq].SetWidth (LINE_WIDTH_CONST, LINE_WIDTH_CONST);
 				lines [seq].SetVertexCount (VERTEX_COUNT);
 			}
 		}
@@ -500,9 +498,4 @@ public class DotController : MonoBehaviour
         var bt = (oneMinusTOneMinusTOneMinusT * p0) + (3 * oneMinusTOneMinusT * t * p1) + (3 * oneMinusT * tt * p2) + (ttt * p3);
         return bt;
     }
-
-	/// <summary>
-	/// This is shared by all dots and overwritten before every use.
-	/// </summary>
-	static float LINE_WIDTH = 2;
 }
